@@ -72,4 +72,30 @@ public class IndexTests
     Assert.Empty(result.records[1].hashes);
     Assert.Empty(result.records[2].hashes);
   }
+
+  [Fact]
+  public void CompareSortsRecordsIntoMissingChangedAndUnlisted()
+  {
+    Index index = new Index();
+    index.records.Add(new Index.Record("m", "444", "missing"));
+    index.records.Add(new Index.Record("c1", "444", "changed"));
+    index.records.Add(new Index.Record("s", "444", "same"));
+    index.targets.Add(new Index.Record("c2", "444", "changed"));
+    index.targets.Add(new Index.Record("s", "444", "same"));
+    index.targets.Add(new Index.Record("u", "444", "unlisted"));
+    var result = index.compare();
+    Assert.Equal(new[] { "missing" }, result.Item1.ConvertAll(r => r.target));
+    Assert.Equal(new[] { "changed" }, result.Item2.ConvertAll(r => r.target));
+    Assert.Equal(new[] { "unlisted" }, result.Item3.ConvertAll(r => r.target));
+
+    // In safe mode only a local hash that is one of the record's old hashes counts as changed.
+    index = new Index();
+    index.safe = true;
+    index.records.Add(new Index.Record("k2", "444", "known"));
+    index.records[0].hashes.Add("k1");
+    index.records.Add(new Index.Record("f2", "444", "foreign"));
+    index.targets.Add(new Index.Record("k1", "444", "known"));
+    index.targets.Add(new Index.Record("f1", "444", "foreign"));
+    Assert.Equal(new[] { "known" }, index.compare().Item2.ConvertAll(r => r.target));
+  }
 }
