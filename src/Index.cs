@@ -65,28 +65,28 @@ namespace Launcher
     {
       string path = Path.GetDirectoryName(Application.ExecutablePath);
       List<Record> recordList = new List<Record>();
-      string str1 = "";
+      string target = "";
       // Falls back to the current records rather than an empty list.
       if (!Directory.Exists(path))
         return this.records;
-      foreach (string str2 in Help.getFiles(new DirectoryInfo(path)))
+      foreach (string file in Help.getFiles(new DirectoryInfo(path)))
       {
         // Stored target keeps the leading separator, e.g. "C:\L\data\a.dat" gives "\data\a.dat".
-        str1 = str2.Replace(path, string.Empty);
-        MAIN.main.progress("Checking " + str1, 15, false, false);
-        foreach (string str3 in this.excludes)
+        target = file.Replace(path, string.Empty);
+        MAIN.main.progress("Checking " + target, 15, false, false);
+        foreach (string exclude in this.excludes)
         {
           // Substring match, case-insensitive: an exclude also drops any path that merely contains
           // it, e.g. "app.exe" drops "\old\app.exe.bak".
-          if (str1.ToLower().Contains(str3.ToLower()))
+          if (target.ToLower().Contains(exclude.ToLower()))
           {
-            str1 = string.Empty;
+            target = string.Empty;
             break;
           }
         }
-        if (!(str1 == string.Empty))
+        if (target != string.Empty)
         {
-          Record record = new Record(Help.hash(str2), "444", str1);
+          Record record = new Record(Help.hash(file), "444", target);
           recordList.Add(record);
         }
       }
