@@ -140,15 +140,15 @@ namespace Launcher
     /// </summary>
     public Tuple<List<Record>, List<Record>, List<Record>> compare()
     {
-      List<Record> list1 = new List<Record>();
-      List<Record> list2 = new List<Record>();
-      List<Record> list3 = new List<Record>();
-      Tuple<List<Record>, List<Record>, List<Record>> tuple = new Tuple<List<Record>, List<Record>, List<Record>>(list1, list2, list3);
+      List<Record> missing = new List<Record>();
+      List<Record> changed = new List<Record>();
+      List<Record> unlisted = new List<Record>();
+      Tuple<List<Record>, List<Record>, List<Record>> tuple = new Tuple<List<Record>, List<Record>, List<Record>>(missing, changed, unlisted);
       foreach (Record record1 in this.records)
       {
         Record record2 = this.targets.Find(f => f.target == record1.target);
         if (record2 == null)
-          list1.Add(record1);
+          missing.Add(record1);
         else
         {
           // Removing the match here is what leaves only unlisted files in targets for Item3.
@@ -158,14 +158,14 @@ namespace Launcher
           if (this.safe)
           {
             if (record2.hash != record1.hash && record1.hashes.Contains(record2.hash))
-              list2.Add(record1);
+              changed.Add(record1);
           }
           else if (record2.hash != record1.hash)
-            list2.Add(record1);
+            changed.Add(record1);
         }
       }
       foreach (Record record in this.targets)
-        list3.Add(record);
+        unlisted.Add(record);
       return tuple;
     }
   }
